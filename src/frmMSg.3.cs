@@ -245,8 +245,8 @@ namespace GalvaRel
                                         labelTime.Visible = true;
                                         labelStr.Visible = true;
                                         // The retry is started before the log line is written. The
-                                        // label is refreshed and the thread sleeps below,
-                                        // whichever branch was taken.
+                                        // label is refreshed and the thread sleeps below, and a
+                                        // restarted read returns without applying a result.
                                         this.IC_Conn();
                                         VanMod.call_agent_log_print_rtn(Util.StringFormat("{0}{1}{2}", "LRCError 카드리딩 재요청 [", gLrcReq.ToString(), "/3]"), "FAIL");
                                     }
@@ -258,6 +258,7 @@ namespace GalvaRel
                                     labelWaitMsg.Refresh();
 
                                     Util.Sleep(200, true);
+                                    if (gEventChk.Equals(EventChkCode_Msg.E_ECC_MSG_NONE)) return;
                                 }
                                 else	// IC리딩 실패시 Error발생
                                 {
@@ -314,6 +315,7 @@ namespace GalvaRel
                                         labelWaitMsg.Refresh();
 
                                         Util.Sleep(200, true);
+                                        if (gEventChk.Equals(EventChkCode_Msg.E_ECC_MSG_NONE)) return;
                                         break;
                                     case "CF":  // Fallback IC카드리딩 유도
                                         if (ComMod.Instance.gChkFallback.Equals("0"))

@@ -142,6 +142,7 @@ namespace GalvaRel
             E_PC_MSG_AR_CONN = 3,
             E_PC_MSG_RQ_FALLBACK = 4,
             E_PC_MSG_AR_FALLBACK = 5,
+            E_PC_MSG_IC_CIPHER = 5,
             E_PC_MSG_RQ_APPROVAL = 6,
             E_PC_MSG_AR_APPROVAL = 7,
             E_PC_MSG_RD_END_WORK = 8,

@@ -172,7 +172,7 @@ namespace GalvaRel
                              // The PIN pad opens only when a pad port is set and none of the skip
                              // rules above matched; otherwise the flow goes on to signature and
                              // approval with an empty gPinBlock.
-                             if (!ComMod.Instance.gSignPadPort.Equals(0) && AmtData.Equals("0"))
+                             if (!Util.Val(ref ComMod.Instance.gSignPadPort).Equals(0) && AmtData.Equals("0"))
                             {
 
                                 frmPin m_frmPin = new frmPin();
@@ -319,7 +319,7 @@ namespace GalvaRel
                             #region 사인 입력창 띄우기
                             if (Util.IsEquals(ref ComMod.Instance.TradeReq.Data10_SignYN_01, "Y"))
                             {
-                                if (!ComMod.Instance.gSignPadPort.Equals(0))
+                                if (!Util.Val(ref ComMod.Instance.gSignPadPort).Equals(0))
                                 {
                                     // Signature is needed when the no-CVM check is off, when it is
                                     // on and the amount is strictly over gAmtNoCVM (e.g. 50001
