@@ -2158,7 +2158,7 @@ namespace GalvaRel
 
                 for (i = 0; i < gMviCount.Length; i++)
                 {
-                    gMviCount[i] = Util.GetIniValue(GetVanName(i + 1), "RATE", string.Empty, ref Path);
+                    gMviCount[i] = Util.GetIniValue(GetVanName(i + 1), "SERVICE_COUNT", string.Empty, ref Path);
                 }
             }
         }
@@ -2204,6 +2204,7 @@ namespace GalvaRel
                 string strPath = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), "AgndInfo.ini"); //2021.03.02 현재 프로그램 경로로 변경
                 if (File.Exists(strPath))
                 {
+                    Directory.CreateDirectory(DOC_PATH);
                     if (CopyFile(Path, strPath) == 0)
                     {
                         MessageBox.Show(null, "설정파일 복사 실패", "", MessageBoxButtons.OK);
@@ -2234,6 +2235,7 @@ namespace GalvaRel
             gCommNo = Util.GetIniValue("CommerInfo", "CommNo", string.Empty, ref Path);
             gTerminalNo = Util.GetIniValue("CommerInfo", "TerminalNo", string.Empty, ref Path);
             gTermPass = Util.GetIniValue("CommerInfo", "TermPass", string.Empty, ref Path);
+            gSerialNo = Util.GetIniValue("CommerInfo", "SerialNo", string.Empty, ref Path);
 
             gInitCheck = Util.GetIniValue("CommerInfo", "InitCheck", "1", ref Path);
             if (!gInitCheck.Equals("0")) gInitCheck = "1";
@@ -2561,6 +2563,10 @@ namespace GalvaRel
                 {
                     SERVER_PORT_POSDOWN = 9001;
                 }
+
+                //MVI POSDOWNLOADER
+                SERVER_IP_MVI_POSDOWN = SERVER_IP_POSDOWN;
+                SERVER_PORT_MVI_POSDOWN = (int)SERVER_PORT_POSDOWN;
             }
             else
             {

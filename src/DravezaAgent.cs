@@ -479,7 +479,7 @@ namespace GalvaRel
 			return retStr;
 		}
 
-		private void Parsing_Trade(byte[] rBuff)
+		internal void Parsing_Trade(byte[] rBuff)
         {
             ComMod.Instance.gCatID = "";
             ComMod.Instance.cls_TradeRes(Util.Fill_CharToString((char)0, 1));
@@ -1198,6 +1198,7 @@ namespace GalvaRel
 
         protected override void OnClosed(EventArgs e)
         {
+            notifyIcon1.Visible = false;
             LogWriteQueueManager.Instance.Dispose();
 
             VanMod.call_agent_log_print_rtn("OnClosed", readLogType.STAT);
