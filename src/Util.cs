@@ -33,9 +33,48 @@ namespace GalvaRel
             return string.Format(format, args);
         }
 
+        /// <summary>한 글자가 되지 못하는 0x80 이상 바이트(LRC 등)는 RAW + 값 으로 두어 문자열을 거쳐도 그대로 돌아온다.</summary>
+        private const char RAW = '\uF700';
+
         public static byte[] Str2BytAry(string str)
         {
-            return KSC.GetBytes(str ?? "");
+            str = str ?? "";
+            List<byte> bytes = new List<byte>(str.Length * 2);
+            int run = 0;
+            for (int i = 0; i <= str.Length; i++)
+            {
+                if (i < str.Length && (str[i] < RAW + 0x80 || str[i] > RAW + 0xFF)) continue;
+                bytes.AddRange(KSC.GetBytes(str.Substring(run, i - run)));
+                if (i < str.Length) bytes.Add((byte)(str[i] - RAW));
+                run = i + 1;
+            }
+            return bytes.ToArray();
+        }
+
+        private static string Decode(byte[] bytes, int start, int len)
+        {
+            StringBuilder sb = new StringBuilder(len);
+            for (int i = start; i < start + len; i++)
+            {
+                if (bytes[i] < 0x80)
+                {
+                    sb.Append((char)bytes[i]);
+                    continue;
+                }
+                if (i + 1 < start + len)
+                {
+                    string c = KSC.GetString(bytes, i, 2);
+                    byte[] back = KSC.GetBytes(c);
+                    if (c.Length == 1 && back.Length == 2 && back[0] == bytes[i] && back[1] == bytes[i + 1])
+                    {
+                        sb.Append(c);
+                        i++;
+                        continue;
+                    }
+                }
+                sb.Append((char)(RAW + bytes[i]));
+            }
+            return sb.ToString();
         }
 
         public static byte Str2Byt(string str)
@@ -46,24 +85,24 @@ namespace GalvaRel
 
         public static string BytAry2Str(byte[] bytes)
         {
-            return bytes == null ? "" : KSC.GetString(bytes);
+            return bytes == null ? "" : Decode(bytes, 0, bytes.Length);
         }
 
         public static string BytAry2Str(byte b)
         {
-            return KSC.GetString(new byte[] { b });
+            return Decode(new byte[] { b }, 0, 1);
         }
 
         public static string ByteArraryToString(ref byte[] bytes, int start, int len)
         {
             if (len < 0) len = bytes.Length - start;
-            return KSC.GetString(bytes, start, Math.Max(0, Math.Min(len, bytes.Length - start)));
+            return Decode(bytes, start, Math.Max(0, Math.Min(len, bytes.Length - start)));
         }
 
         /// <summary>바이트 길이(EUC-KR)</summary>
         public static long LenH(string str)
         {
-            return KSC.GetByteCount(str ?? "");
+            return Str2BytAry(str).Length;
         }
 
         public static long LenH(ref string str)
@@ -90,12 +129,12 @@ namespace GalvaRel
 
         public static void MidH(ref string src, out string dst, int start, int len)
         {
-            dst = KSC.GetString(SubBytes(Str2BytAry(src), start, len));
+            dst = BytAry2Str(SubBytes(Str2BytAry(src), start, len));
         }
 
         public static void MidH(ref byte[] src, out string dst, int start, int len)
         {
-            dst = KSC.GetString(SubBytes(src, start, len));
+            dst = BytAry2Str(SubBytes(src, start, len));
         }
 
         public static void MidH(ref string src, out byte[] dst, int start, int len)
@@ -123,7 +162,7 @@ namespace GalvaRel
 
         public static string S_SubString(byte[] src, int start, int len)
         {
-            return KSC.GetString(SubBytes(src, start, len));
+            return BytAry2Str(SubBytes(src, start, len));
         }
 
         public static string Space(int count)
