@@ -232,7 +232,8 @@ namespace GalvaRel
                                     // times. gLrcReq is not reset in this method, so the count
                                     // carries across end events. The fourth LR returns an LRC
                                     // error to the app.
-                                    if (3 > gLrcReq)		// Add 2012.02.02 IC카드리딩 LRC오류 재시도
+                                    bool bLrcRetry = 3 > gLrcReq;
+                                    if (bLrcRetry)		// Add 2012.02.02 IC카드리딩 LRC오류 재시도
                                     {
                                         gLrcReq++;
                                         labelWaitMsg.Text = Util.StringFormat("{0}" + Environment.NewLine + " 카드리딩 재요청 시도[{1}/3]", "리더기 LRC체크오류", gLrcReq.ToString());
@@ -258,7 +259,7 @@ namespace GalvaRel
                                     labelWaitMsg.Refresh();
 
                                     Util.Sleep(200, true);
-                                    if (gEventChk.Equals(EventChkCode_Msg.E_ECC_MSG_NONE)) return;
+                                    if (bLrcRetry) return;
                                 }
                                 else	// IC리딩 실패시 Error발생
                                 {
@@ -292,7 +293,8 @@ namespace GalvaRel
                                         labelTime.Visible = false;
                                         labelStr.Visible = false;
 
-                                        if (3 > gLrcReq)		// Add 2012.02.02 IC카드리딩 LRC오류 재시도
+                                        bool bLrcRetry = 3 > gLrcReq;
+                                        if (bLrcRetry)		// Add 2012.02.02 IC카드리딩 LRC오류 재시도
                                         {
                                             gLrcReq++;
                                             labelWaitMsg.Text = Util.StringFormat("{0}" + Environment.NewLine + " 카드리딩 재요청 시도[{1}/3]", "리더기 LRC체크오류", gLrcReq.ToString());
@@ -315,7 +317,7 @@ namespace GalvaRel
                                         labelWaitMsg.Refresh();
 
                                         Util.Sleep(200, true);
-                                        if (gEventChk.Equals(EventChkCode_Msg.E_ECC_MSG_NONE)) return;
+                                        if (bLrcRetry) return;
                                         break;
                                     case "CF":  // Fallback IC카드리딩 유도
                                         if (ComMod.Instance.gChkFallback.Equals("0"))
