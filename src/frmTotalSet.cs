@@ -314,7 +314,6 @@ namespace GalvaRel
             AddField(this.panelView[2], "서명 메시지4", m.gSignMsg4, v => m.gSignMsg4 = v);
             AddField(this.panelView[2], "응답코드 변환", m.gChkReplyCodeConvert, v => m.gChkReplyCodeConvert = v, YN01);
             AddField(this.panelView[2], "발급사코드 변환", m.gChkIssuerCodeConvert, v => m.gChkIssuerCodeConvert = v, YN01);
-            AddField(this.panelView[2], "시작 시 리더기 점검", m.gInitCheck, v => m.gInitCheck = v, YN01);
             AddField(this.panelView[2], "ESC 후킹", m.gHookYN, v => m.gHookYN = v, YN01);
             AddField(this.panelView[2], "자동 실행", m.gAutoStart, v => m.gAutoStart = v, YN01);
             AddField(this.panelView[2], "BLE 사용", m.gBLEChk, v => m.gBLEChk = v, YN01);

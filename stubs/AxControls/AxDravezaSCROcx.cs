@@ -53,13 +53,15 @@ namespace AxDravezaSCROcxLib
             return lines.Length > 0 ? lines[0].Trim() : "";
         }
 
-        // key date (yyMMdd) and serial
+        // key date (yyMMdd) and serial; a damaged key file counts as no key
         static string[] KeyState()
         {
-            string file = Path.Combine(StubDir, "reader-key.txt");
-            string[] s = File.Exists(file) ? File.ReadAllText(file).Trim().Split(' ') : new string[0];
-            return s.Length == 2 ? s : new[] { "000000", "0" };
+            string[] s = File.Exists(KeyFile) ? File.ReadAllText(KeyFile).Trim().Split(' ') : new string[0];
+            long serial;
+            return s.Length == 2 && s[0].Length == 6 && long.TryParse(s[1], out serial) ? s : new[] { "000000", "0" };
         }
+
+        static string KeyFile { get { return Path.Combine(StubDir, "reader-key.txt"); } }
 
         static string DIKNo()
         {
@@ -163,7 +165,8 @@ namespace AxDravezaSCROcxLib
             });
         }
 
-        public void SCR_SelfIntegrity() { Answer(() => "0"); }
+        // the self-test fails when the reader's kept key is damaged
+        public void SCR_SelfIntegrity() { Answer(() => !File.Exists(KeyFile) || !KeyState()[0].Equals("000000") ? "0" : "1"); }
         public void SCR_GetKeyInformation() { Answer(KeyInfo); }
 
         public void SCR_KeyDownload()
@@ -171,7 +174,7 @@ namespace AxDravezaSCROcxLib
             Answer(() =>
             {
                 Directory.CreateDirectory(StubDir);
-                File.WriteAllText(Path.Combine(StubDir, "reader-key.txt"), DateTime.Now.ToString("yyMMdd") + " " + (long.Parse(KeyState()[1]) + 1));
+                File.WriteAllText(KeyFile, DateTime.Now.ToString("yyMMdd") + " " + (long.Parse(KeyState()[1]) + 1));
                 return KeyInfo();
             });
         }
