@@ -42,6 +42,20 @@ namespace GalvaRel.Tests
         }
 
         [Fact]
+        public void EscFromThePosCancelsTheOpenWindow()
+        {
+            using (var agent = new AgentRun(card: null).Start())
+            {
+                var reply = System.Threading.Tasks.Task.Run(() => AgentRun.Send(AgentRun.Request("D1", AgentRun.Trade(amount: "1004", readerType: 'T'))));
+                System.Threading.Thread.Sleep(3000);
+                System.Diagnostics.Process.Start("xdotool", "key Escape").WaitForExit();
+                Assert.True(reply.Wait(10000));
+                Assert.Equal("88ED", Code(reply.Result));
+                Assert.Contains("Hook class has detacted ESC key input", agent.Log());
+            }
+        }
+
+        [Fact]
         public void ChipFailureFallsBackToTheSwipeAndLrcErrorsAreRetriedThreeTimes()
         {
             using (var agent = new AgentRun(card: "9410123456789012\nCF").Start())
