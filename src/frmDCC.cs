@@ -54,8 +54,9 @@ namespace GalvaRel
             string sCode = Util.BytAry2Str(r.DataDCC_LocalCode).Trim(' ', '\0');
             labelWaitMsg.Text = string.Format("결제금액:  {0} 원{1}{2} {3} 으로 결제하시겠습니까?", Util.GetTranString(Util.BytAry2Str(r.Data02_Amount_08)),
                 Environment.NewLine, sCode, DecimalString(r.DataDCC_LocalAmount, r.DataDCC_LocalAmountMinor));
-            labelDCC.Text = string.Format("환율:  1 {0} = {1} 원{2}마크업:  {3} %", sCode, DecimalString(r.DataDCC_InvertedRate, r.DataDCC_InvertedRateMinor),
-                Environment.NewLine, DecimalString(r.DataDCC_MarkupPercentage, r.DataDCC_MarkupPercentageDisplayUnit));
+            // the markup's 8 digits carry two decimals ("00000350" is 3.50); its display unit is 0 value, 1 percentage
+            labelDCC.Text = string.Format("환율:  1 {0} = {1} 원{2}마크업:  {3}{4}", sCode, DecimalString(r.DataDCC_InvertedRate, r.DataDCC_InvertedRateMinor),
+                Environment.NewLine, DecimalString(r.DataDCC_MarkupPercentage, (byte)'2'), r.DataDCC_MarkupPercentageDisplayUnit == '1' ? " %" : "");
             Util.SetFormColor(this);
             base.OnLoad(e);
         }

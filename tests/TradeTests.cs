@@ -30,6 +30,68 @@ namespace GalvaRel.Tests
             }
         }
 
+        /// <summary>The DCC fields of a DF reply from the local currency code to the markup's display unit, in a DC request's order.</summary>
+        static string Quote(byte[] reply) => AgentRun.Field(reply, 435, 49);
+
+        static string DccTrade(string quote) => AgentRun.Trade(amount: "100000") + "    " + quote.PadRight(49) + "".PadRight(10);
+
+        static void Xdotool(string args)
+        {
+            using (var p = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("xdotool", args) { UseShellExecute = false, RedirectStandardOutput = true }))
+                if (!p.WaitForExit(20000)) p.Kill();
+        }
+
+        /// <summary>Sends a DC request and presses a key in the DCC window once it is open.</summary>
+        static byte[] DccInWindow(string quote, string key)
+        {
+            var reply = System.Threading.Tasks.Task.Run(() => AgentRun.Send(AgentRun.Request("DC", DccTrade(quote))));
+            Xdotool("search --sync --name frmDCC");
+            System.Threading.Thread.Sleep(500);
+            Xdotool("key " + key);
+            Assert.True(reply.Wait(20000));
+            return reply.Result;
+        }
+
+        [Fact]
+        public void DccQuoteIsShownAsPricedAndItsApprovalWaitsForTheCustomer()
+        {
+            using (var agent = new AgentRun().Start())
+            {
+                byte[] df = AgentRun.Send(AgentRun.Request("DF", DccTrade("USD")));
+                Assert.Equal("0000", Code(df));
+                string quote = Quote(df);
+
+                // the window shows the quote's amount, rate and markup; the amount is the won amount priced with them
+                ComMod.Instance.TradeReq.Data02_Amount_08 = AgentRun.Euc.GetBytes("00100000");
+                byte[] q = AgentRun.Euc.GetBytes(quote);
+                var r = ComMod.Instance.TradeReq;
+                Array.Copy(q, 0, r.DataDCC_LocalCode, 0, 3);
+                Array.Copy(q, 6, r.DataDCC_LocalAmount, 0, 12);
+                ComMod.Instance.TradeReq.DataDCC_LocalAmountMinor = q[18];
+                Array.Copy(q, 29, r.DataDCC_InvertedRate, 0, 9);
+                ComMod.Instance.TradeReq.DataDCC_InvertedRateMinor = q[38];
+                Array.Copy(q, 40, r.DataDCC_MarkupPercentage, 0, 8);
+                ComMod.Instance.TradeReq.DataDCC_MarkupPercentageDisplayUnit = q[48];
+                string shown;
+                using (var form = new frmDCC())
+                {
+                    form.Show();
+                    var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+                    shown = ((System.Windows.Forms.Label)typeof(frmDCC).GetField("labelWaitMsg", flags).GetValue(form)).Text + " "
+                          + ((System.Windows.Forms.Label)typeof(frmDCC).GetField("labelDCC", flags).GetValue(form)).Text;
+                    form.Close();
+                }
+                var m = System.Text.RegularExpressions.Regex.Match(shown, @"USD ([\d.]+) .*1 USD = ([\d.]+) 원\s*마크업:  ([\d.]+) %", System.Text.RegularExpressions.RegexOptions.Singleline);
+                Assert.True(m.Success, shown);
+                decimal rate = decimal.Parse(m.Groups[2].Value), markup = decimal.Parse(m.Groups[3].Value);
+                Assert.Equal(Math.Round(100000m * (1 + markup / 100) / rate, 2), decimal.Parse(m.Groups[1].Value));
+
+                // the customer accepts (the focused button), or declines with ESC
+                Assert.Equal("0000", Code(DccInWindow(quote, "space")));
+                Assert.Equal("88ED", Code(DccInWindow(quote, "Escape")));
+            }
+        }
+
         [Fact]
         public void RefusalsFromTheReaderAndTheCountdown()
         {

@@ -171,7 +171,9 @@ namespace AxDravezaNacfOcxLib
                 if (rate == null) { Reply("6106", "DCC 대상 통화 아님"); return outRtn; }
                 long inv = Num(rate[3]);
                 int minor = (int)Num(rate[2]);
-                decimal local = Math.Round(amount * 1.035m * 100m / inv, minor);
+                outMarkupPercentage = "00000350"; // 3.50 %: the 8 digits carry two decimals
+                outMarkupPercentageDisplayUnit = "1";
+                decimal local = Math.Round(amount * (1m + Num(outMarkupPercentage) / 10000m) * 100m / inv, minor);
                 outLocalAmount = ((long)(local * (decimal)Math.Pow(10, minor))).ToString("D12");
                 outLocalMinor = rate[2];
                 outLocalCode = rate[0];
@@ -180,8 +182,6 @@ namespace AxDravezaNacfOcxLib
                 outExchangeRateMinor = "8";
                 outInvertedRate = inv.ToString("D9");
                 outInvertedRateMinor = "2";
-                outMarkupPercentage = "00000350";
-                outMarkupPercentageDisplayUnit = "1";
                 outBrandGubun = card.StartsWith("4") ? "V" : card.StartsWith("5") ? "M" : "O";
             }
 
