@@ -35,19 +35,13 @@ namespace GalvaRel.Tests
 
         static string DccTrade(string quote) => AgentRun.Trade(amount: "100000") + "    " + quote.PadRight(49) + "".PadRight(10);
 
-        static void Xdotool(string args)
-        {
-            using (var p = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("xdotool", args) { UseShellExecute = false, RedirectStandardOutput = true }))
-                if (!p.WaitForExit(20000)) p.Kill();
-        }
-
         /// <summary>Sends a DC request and presses a key in the DCC window once it is open.</summary>
         static byte[] DccInWindow(string quote, string key)
         {
             var reply = System.Threading.Tasks.Task.Run(() => AgentRun.Send(AgentRun.Request("DC", DccTrade(quote))));
-            Xdotool("search --sync --name frmDCC");
+            AgentRun.Xdotool("search --sync --name frmDCC");
             System.Threading.Thread.Sleep(500);
-            Xdotool("key " + key);
+            AgentRun.Xdotool("key " + key);
             Assert.True(reply.Wait(20000));
             return reply.Result;
         }
@@ -177,6 +171,65 @@ namespace GalvaRel.Tests
                 Assert.Equal("0000", Code(AgentRun.Send(AgentRun.Request("RI", AgentRun.Trade()))));
                 agent.SetIni("Reader/Port=0");
                 Assert.Equal("77FA", Code(AgentRun.Send(AgentRun.Request("RI", AgentRun.Trade()))));
+            }
+        }
+
+        static string Message1(byte[] reply) => AgentRun.Field(reply, 163, 40).Trim();
+
+        [Fact]
+        public void PointsAreSavedThenUsedButNotOverTheBalance()
+        {
+            using (var agent = new AgentRun().Start())
+            {
+                File.WriteAllText(Path.Combine(agent.StubDir, "pin.txt"), "1234");
+                byte[] saved = AgentRun.Send(AgentRun.Request("MS", AgentRun.Trade(amount: "100000")));
+                Assert.Equal("0000", Code(saved));
+                Assert.Contains("1000", Message1(saved));
+                byte[] used = AgentRun.Send(AgentRun.Request("M3", AgentRun.Trade(amount: "600")));
+                Assert.Equal("0000", Code(used));
+                Assert.Contains("400", Message1(used));
+                Assert.Equal("6105", Code(AgentRun.Send(AgentRun.Request("M3", AgentRun.Trade(amount: "600")))));
+            }
+        }
+
+        [Fact]
+        public void BarcodeTradeReadsNoCard()
+        {
+            using (var agent = new AgentRun(card: null).Start())
+            {
+                byte[] reply = AgentRun.Send(AgentRun.Request("ZP", AgentRun.Trade(amount: "1004", barcode: "8801234567890123")));
+                Assert.Equal("0000", Code(reply));
+                Assert.Equal("B", AgentRun.Field(reply, 12, 1));
+            }
+        }
+
+        [Fact]
+        public void BleDongleLogsInAtStartPaysWithoutACardAndDeliversTheReceipt()
+        {
+            using (var agent = new AgentRun(card: null, settings: new[] { "BLE/YN=1", "BLE/Port=3", "BLE/ReceiptYN=1" }))
+            {
+                File.WriteAllText(Path.Combine(agent.StubDir, "dongle.txt"), "9410123456789012");
+                agent.Start();
+                Assert.Contains("BLE 로그인 성공", agent.Log());
+                byte[] reply = AgentRun.Send(AgentRun.Request("D1", AgentRun.Trade(amount: "1004")));
+                Assert.Equal("0000", Code(reply));
+                Assert.Equal("b", AgentRun.Field(reply, 12, 1));
+                Assert.Equal("Y", AgentRun.Field(reply, 349, 1));
+                Assert.Contains(" BLE ", File.ReadAllText(Path.Combine(agent.StubDir, "receipts.txt")));
+            }
+        }
+
+        [Fact]
+        public void GiftAndPointCardReads()
+        {
+            using (var agent = new AgentRun(card: "6210987654321098").Start())
+            {
+                byte[] gift = AgentRun.Send(AgentRun.Request("GF", AgentRun.Trade()));
+                Assert.Equal("0000", Code(gift));
+                Assert.Contains("6210987654321098", Message1(gift));
+                byte[] point = AgentRun.Send(AgentRun.Request("PC", AgentRun.Trade()));
+                Assert.Equal("0000", Code(point));
+                Assert.Equal("621098", AgentRun.Field(point, 13, 6));
             }
         }
 
