@@ -104,7 +104,7 @@ namespace GalvaRel.Tests
             {
                 var reply = System.Threading.Tasks.Task.Run(() => AgentRun.Send(AgentRun.Request("D1", AgentRun.Trade(amount: "1004", readerType: 'T'))));
                 System.Threading.Thread.Sleep(3000);
-                System.Diagnostics.Process.Start("xdotool", "key Escape").WaitForExit();
+                AgentRun.Xdotool("key Escape");
                 Assert.True(reply.Wait(10000));
                 Assert.Equal("88ED", Code(reply.Result));
                 Assert.Contains("Hook class has detacted ESC key input", agent.Log());

@@ -54,12 +54,6 @@ namespace GalvaRel.Tests
             return int.Parse(Regex.Matches(File.ReadAllText(log), @"pid (\d+)").Cast<Match>().Last().Groups[1].Value);
         }
 
-        static bool Gone(int pid)
-        {
-            try { return File.ReadAllText("/proc/" + pid + "/stat").Split(')')[1].Trim().StartsWith("Z"); }
-            catch (IOException) { return true; }
-        }
-
         [Fact]
         public void TestPaymentPaysThroughTheAgentAndAnEmptyAmountShowsTheRefusal()
         {
@@ -113,11 +107,11 @@ namespace GalvaRel.Tests
             {
                 using (var agent = new AgentRun(settings: "CommerInfo/AutoStart=1").Start())
                 {
-                    int companion = Pid(agent, "DRAVEZA-NAGTM");
+                    Pid(agent, "DRAVEZA-NAGTM");
                     Menu("Up Up Return");
                     AgentRun.Xdotool("key Return");
                     Pid(agent, "DRAVEZA-TMS");
-                    Assert.True(WaitFor(() => Gone(companion)));
+                    Assert.True(WaitFor(() => !Util.isProcess("DRAVEZA-NAGTM.exe")));
 
                     using (var again = Process.Start(agent.StartInfo("DRAVEZA-NAGTM.exe")))
                     {
