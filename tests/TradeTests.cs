@@ -39,7 +39,7 @@ namespace GalvaRel.Tests
         static byte[] DccInWindow(string quote, string key)
         {
             var reply = System.Threading.Tasks.Task.Run(() => AgentRun.Send(AgentRun.Request("DC", DccTrade(quote))));
-            AgentRun.Xdotool("search --sync --name frmDCC");
+            AgentRun.Xdotool("search --sync --onlyvisible --name frmDCC windowfocus --sync");
             System.Threading.Thread.Sleep(500);
             AgentRun.Xdotool("key " + key);
             Assert.True(reply.Wait(20000));
@@ -75,6 +75,7 @@ namespace GalvaRel.Tests
                           + ((System.Windows.Forms.Label)typeof(frmDCC).GetField("labelDCC", flags).GetValue(form)).Text;
                     form.Close();
                 }
+                System.Windows.Forms.Application.DoEvents(); // lets the closed window go, so that it takes no key of the agent's
                 var m = System.Text.RegularExpressions.Regex.Match(shown, @"USD ([\d.]+) .*1 USD = ([\d.]+) 원\s*마크업:  ([\d.]+) %", System.Text.RegularExpressions.RegexOptions.Singleline);
                 Assert.True(m.Success, shown);
                 decimal rate = decimal.Parse(m.Groups[2].Value), markup = decimal.Parse(m.Groups[3].Value);
@@ -104,7 +105,7 @@ namespace GalvaRel.Tests
             {
                 var reply = System.Threading.Tasks.Task.Run(() => AgentRun.Send(AgentRun.Request("D1", AgentRun.Trade(amount: "1004", readerType: 'T'))));
                 System.Threading.Thread.Sleep(3000);
-                AgentRun.Xdotool("key Escape");
+                AgentRun.Xdotool("search --onlyvisible --name frmMSg windowfocus --sync key Escape");
                 Assert.True(reply.Wait(10000));
                 Assert.Equal("88ED", Code(reply.Result));
                 Assert.Contains("Hook class has detacted ESC key input", agent.Log());
