@@ -369,7 +369,9 @@ namespace GalvaRel
 
         public static void Sleep(int ms, bool pump)
         {
-            if (!pump)
+            // Only the UI thread pumps; a worker thread (the listener waiting for its request's parse) just sleeps,
+            // as it has no window messages of its own to run.
+            if (!pump || (Application.OpenForms.Count > 0 && Application.OpenForms[0].InvokeRequired))
             {
                 Thread.Sleep(ms);
                 return;
