@@ -9,20 +9,18 @@ namespace GalvaRel.Tests
     /// <summary>The cash receipt (CC, CR), device-unit (UT) and byte (CT) jobs.</summary>
     public class DialogTests
     {
-        static string Code(byte[] reply) => AgentRun.Field(reply, 8, 4);
-
         [Fact]
         public void CashReceiptApprovalThenItsCancel()
         {
             using (var agent = new AgentRun().Start())
             {
                 byte[] approval = AgentRun.Send(AgentRun.Request("CC", AgentRun.Trade(amount: "5000", cashId: "01012345678")));
-                Assert.Equal("0000", Code(approval));
+                Assert.Equal("0000", AgentRun.Code(approval));
                 string authNo = AgentRun.Field(approval, 53, 13).Trim();
                 Assert.NotEqual("", authNo);
                 byte[] cancel = AgentRun.Send(AgentRun.Request("CR", AgentRun.Trade(amount: "5000", cashId: "01012345678",
                     orgDate: DateTime.Now.ToString("yyMMdd"), orgAppNo: authNo)));
-                Assert.Equal("0000", Code(cancel));
+                Assert.Equal("0000", AgentRun.Code(cancel));
             }
         }
 

@@ -8,15 +8,13 @@ namespace GalvaRel.Tests
     /// WCC at 12, BIN 6 at 13, amount 8 at 21, approval number 13 at 53, trade date 8 at 66.</summary>
     public class TradeTests
     {
-        static string Code(byte[] reply) => AgentRun.Field(reply, 8, 4);
-
         [Fact]
         public void CardApprovalThenItsCancel()
         {
             using (var agent = new AgentRun().Start())
             {
                 byte[] approval = AgentRun.Send(AgentRun.Request("D1", AgentRun.Trade(amount: "1004")));
-                Assert.Equal("0000", Code(approval));
+                Assert.Equal("0000", AgentRun.Code(approval));
                 Assert.Equal("941012", AgentRun.Field(approval, 13, 6));
                 Assert.Equal("00001004", AgentRun.Field(approval, 21, 8));
                 string authNo = AgentRun.Field(approval, 53, 13).Trim();
@@ -24,9 +22,9 @@ namespace GalvaRel.Tests
 
                 string orgDate = DateTime.Now.ToString("yyMMdd");
                 byte[] cancel = AgentRun.Send(AgentRun.Request("D2", AgentRun.Trade(amount: "1004", orgDate: orgDate, orgAppNo: authNo)));
-                Assert.Equal("0000", Code(cancel));
+                Assert.Equal("0000", AgentRun.Code(cancel));
                 byte[] again = AgentRun.Send(AgentRun.Request("D2", AgentRun.Trade(amount: "1004", orgDate: orgDate, orgAppNo: authNo)));
-                Assert.NotEqual("0000", Code(again));
+                Assert.NotEqual("0000", AgentRun.Code(again));
             }
         }
 
@@ -52,7 +50,7 @@ namespace GalvaRel.Tests
             using (var agent = new AgentRun().Start())
             {
                 byte[] df = AgentRun.Send(AgentRun.Request("DF", DccTrade("USD")));
-                Assert.Equal("0000", Code(df));
+                Assert.Equal("0000", AgentRun.Code(df));
                 string quote = Quote(df);
 
                 // the window shows the quote's amount, rate and markup; the amount is the won amount priced with them
@@ -82,8 +80,8 @@ namespace GalvaRel.Tests
                 Assert.Equal(Math.Round(100000m * (1 + markup / 100) / rate, 2), decimal.Parse(m.Groups[1].Value));
 
                 // the customer accepts (the focused button), or declines with ESC
-                Assert.Equal("0000", Code(DccInWindow(quote, "space")));
-                Assert.Equal("88ED", Code(DccInWindow(quote, "Escape")));
+                Assert.Equal("0000", AgentRun.Code(DccInWindow(quote, "space")));
+                Assert.Equal("88ED", AgentRun.Code(DccInWindow(quote, "Escape")));
             }
         }
 
@@ -92,9 +90,9 @@ namespace GalvaRel.Tests
         {
             using (var agent = new AgentRun(card: null, settings: "CommerInfo/IcDelaySec=3").Start())
             {
-                Assert.Equal("77F2", Code(AgentRun.Send(AgentRun.Request("D1", AgentRun.Trade(amount: "1004")))));
+                Assert.Equal("77F2", AgentRun.Code(AgentRun.Send(AgentRun.Request("D1", AgentRun.Trade(amount: "1004")))));
                 // a car terminal with no card keeps waiting, until the countdown ends it as ESC does
-                Assert.Equal("88ED", Code(AgentRun.Send(AgentRun.Request("D1", AgentRun.Trade(amount: "1004", readerType: 'T')))));
+                Assert.Equal("88ED", AgentRun.Code(AgentRun.Send(AgentRun.Request("D1", AgentRun.Trade(amount: "1004", readerType: 'T')))));
             }
         }
 
@@ -107,7 +105,7 @@ namespace GalvaRel.Tests
                 System.Threading.Thread.Sleep(3000);
                 AgentRun.Xdotool("search --onlyvisible --name frmMSg windowfocus --sync key Escape");
                 Assert.True(reply.Wait(10000));
-                Assert.Equal("88ED", Code(reply.Result));
+                Assert.Equal("88ED", AgentRun.Code(reply.Result));
                 Assert.Contains("Hook class has detacted ESC key input", agent.Log());
             }
         }
@@ -118,11 +116,11 @@ namespace GalvaRel.Tests
             using (var agent = new AgentRun(card: "9410123456789012\nCF").Start())
             {
                 byte[] reply = AgentRun.Send(AgentRun.Request("D1", AgentRun.Trade(amount: "1004")));
-                Assert.Equal("0000", Code(reply));
+                Assert.Equal("0000", AgentRun.Code(reply));
                 Assert.Equal("F", AgentRun.Field(reply, 12, 1));
 
                 File.WriteAllText(Path.Combine(agent.StubDir, "card.txt"), "9410123456789012\nLR");
-                Assert.Equal("77LR", Code(AgentRun.Send(AgentRun.Request("D1", AgentRun.Trade(amount: "1004")))));
+                Assert.Equal("77LR", AgentRun.Code(AgentRun.Send(AgentRun.Request("D1", AgentRun.Trade(amount: "1004")))));
                 Assert.Contains("LRCError 카드리딩 재요청 [3/3]", agent.Log());
             }
         }
@@ -133,9 +131,9 @@ namespace GalvaRel.Tests
             using (var agent = new AgentRun().Start())
             {
                 string small = Path.Combine(agent.Home, "small.bmp"), large = Path.Combine(agent.Home, "large.bmp");
-                Assert.Equal("0000", Code(AgentRun.Send(AgentRun.Request("D1", AgentRun.Trade(amount: "50000", signYN: "Y", signFile: small)))));
+                Assert.Equal("0000", AgentRun.Code(AgentRun.Send(AgentRun.Request("D1", AgentRun.Trade(amount: "50000", signYN: "Y", signFile: small)))));
                 Assert.False(File.Exists(small));
-                Assert.Equal("0000", Code(AgentRun.Send(AgentRun.Request("D1", AgentRun.Trade(amount: "50001", signYN: "Y", signFile: large)))));
+                Assert.Equal("0000", AgentRun.Code(AgentRun.Send(AgentRun.Request("D1", AgentRun.Trade(amount: "50001", signYN: "Y", signFile: large)))));
                 Assert.True(new FileInfo(large).Length > 0);
             }
         }
@@ -146,10 +144,10 @@ namespace GalvaRel.Tests
             using (var agent = new AgentRun().Start())
             {
                 File.WriteAllText(Path.Combine(agent.StubDir, "pin.txt"), "1234");
-                Assert.Equal("0000", Code(AgentRun.Send(AgentRun.Request("CU", AgentRun.Trade(amount: "60000")))));
+                Assert.Equal("0000", AgentRun.Code(AgentRun.Send(AgentRun.Request("CU", AgentRun.Trade(amount: "60000")))));
                 Assert.Contains("m_PinChk=[1]", agent.Log());
                 File.Delete(Path.Combine(agent.StubDir, "pin.txt"));
-                Assert.Equal("88ED", Code(AgentRun.Send(AgentRun.Request("CU", AgentRun.Trade(amount: "60000")))));
+                Assert.Equal("88ED", AgentRun.Code(AgentRun.Send(AgentRun.Request("CU", AgentRun.Trade(amount: "60000")))));
             }
         }
 
@@ -159,7 +157,7 @@ namespace GalvaRel.Tests
             using (var agent = new AgentRun(card: "5310987654321098").Start())
             {
                 byte[] reply = AgentRun.Send(AgentRun.Request("BN", AgentRun.Trade()));
-                Assert.Equal("0000", Code(reply));
+                Assert.Equal("0000", AgentRun.Code(reply));
                 Assert.Equal("531098", AgentRun.Field(reply, 13, 6));
             }
         }
@@ -169,9 +167,9 @@ namespace GalvaRel.Tests
         {
             using (var agent = new AgentRun().Start())
             {
-                Assert.Equal("0000", Code(AgentRun.Send(AgentRun.Request("RI", AgentRun.Trade()))));
+                Assert.Equal("0000", AgentRun.Code(AgentRun.Send(AgentRun.Request("RI", AgentRun.Trade()))));
                 agent.SetIni("Reader/Port=0");
-                Assert.Equal("77FA", Code(AgentRun.Send(AgentRun.Request("RI", AgentRun.Trade()))));
+                Assert.Equal("77FA", AgentRun.Code(AgentRun.Send(AgentRun.Request("RI", AgentRun.Trade()))));
             }
         }
 
@@ -184,12 +182,12 @@ namespace GalvaRel.Tests
             {
                 File.WriteAllText(Path.Combine(agent.StubDir, "pin.txt"), "1234");
                 byte[] saved = AgentRun.Send(AgentRun.Request("MS", AgentRun.Trade(amount: "100000")));
-                Assert.Equal("0000", Code(saved));
+                Assert.Equal("0000", AgentRun.Code(saved));
                 Assert.Contains("1000", Message1(saved));
                 byte[] used = AgentRun.Send(AgentRun.Request("M3", AgentRun.Trade(amount: "600")));
-                Assert.Equal("0000", Code(used));
+                Assert.Equal("0000", AgentRun.Code(used));
                 Assert.Contains("400", Message1(used));
-                Assert.Equal("6105", Code(AgentRun.Send(AgentRun.Request("M3", AgentRun.Trade(amount: "600")))));
+                Assert.Equal("6105", AgentRun.Code(AgentRun.Send(AgentRun.Request("M3", AgentRun.Trade(amount: "600")))));
             }
         }
 
@@ -199,7 +197,7 @@ namespace GalvaRel.Tests
             using (var agent = new AgentRun(card: null).Start())
             {
                 byte[] reply = AgentRun.Send(AgentRun.Request("ZP", AgentRun.Trade(amount: "1004", barcode: "8801234567890123")));
-                Assert.Equal("0000", Code(reply));
+                Assert.Equal("0000", AgentRun.Code(reply));
                 Assert.Equal("B", AgentRun.Field(reply, 12, 1));
             }
         }
@@ -213,7 +211,7 @@ namespace GalvaRel.Tests
                 agent.Start();
                 Assert.Contains("BLE 로그인 성공", agent.Log());
                 byte[] reply = AgentRun.Send(AgentRun.Request("D1", AgentRun.Trade(amount: "1004")));
-                Assert.Equal("0000", Code(reply));
+                Assert.Equal("0000", AgentRun.Code(reply));
                 Assert.Equal("b", AgentRun.Field(reply, 12, 1));
                 Assert.Equal("Y", AgentRun.Field(reply, 349, 1));
                 Assert.Contains(" BLE ", File.ReadAllText(Path.Combine(agent.StubDir, "receipts.txt")));
@@ -226,10 +224,10 @@ namespace GalvaRel.Tests
             using (var agent = new AgentRun(card: "6210987654321098").Start())
             {
                 byte[] gift = AgentRun.Send(AgentRun.Request("GF", AgentRun.Trade()));
-                Assert.Equal("0000", Code(gift));
+                Assert.Equal("0000", AgentRun.Code(gift));
                 Assert.Contains("6210987654321098", Message1(gift));
                 byte[] point = AgentRun.Send(AgentRun.Request("PC", AgentRun.Trade()));
-                Assert.Equal("0000", Code(point));
+                Assert.Equal("0000", AgentRun.Code(point));
                 Assert.Equal("621098", AgentRun.Field(point, 13, 6));
             }
         }
@@ -239,7 +237,7 @@ namespace GalvaRel.Tests
         {
             using (var agent = new AgentRun(settings: "CATS/CATID=11112222").Start())
             {
-                Assert.Equal("0000", Code(AgentRun.Send(AgentRun.Request("D1", AgentRun.Trade(amount: "1004", catId: "11112222")))));
+                Assert.Equal("0000", AgentRun.Code(AgentRun.Send(AgentRun.Request("D1", AgentRun.Trade(amount: "1004", catId: "11112222")))));
                 Assert.Equal(new byte[] { 0x15, 0x15, 0x15, 0x15, 0x15 }, AgentRun.Send(AgentRun.Request("D1", AgentRun.Trade(amount: "1004", catId: "99998888"))));
             }
         }
