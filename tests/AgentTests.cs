@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Linq;
 using Xunit;
@@ -46,6 +47,18 @@ namespace GalvaRel.Tests
                 string afterText = AgentRun.Euc.GetString(after);
                 Assert.Contains("D1", afterText.Substring(7, 4));
                 Assert.Contains(tradeText, afterText);
+            }
+        }
+
+        [Fact]
+        public void AsyncSocketServesRequestsAfterAClientLeavesWithoutSending()
+        {
+            using (var agent = new AgentRun(settings: "TESTMODE/YNSocketAsync=Y").Start())
+            {
+                using (var quiet = new System.Net.Sockets.TcpClient("127.0.0.1", 1515)) { }
+                var started = DateTime.Now;
+                Assert.Equal("\u0002ST0007YYY", AgentRun.SendText("ST", "", 4).Substring(0, 10));
+                Assert.True(DateTime.Now - started < TimeSpan.FromSeconds(20));
             }
         }
 

@@ -165,9 +165,14 @@ namespace GalvaRel.Tests
         [Fact]
         public void IntegrityCheckAskedByThePos()
         {
-            using (var agent = new AgentRun().Start())
+            using (var agent = new AgentRun(settings: "CATS/CATID=11112222").Start())
             {
                 Assert.Equal("0000", AgentRun.Code(AgentRun.Send(AgentRun.Request("RI", AgentRun.Trade()))));
+                // a request with no fields after a longer one gets none of that one's fields
+                Assert.Equal("0000", AgentRun.Code(AgentRun.Send(AgentRun.Request("D1", AgentRun.Trade(amount: "1004", catId: "11112222")))));
+                byte[] ri = AgentRun.Send(AgentRun.Request("RI", ""));
+                Assert.Equal("0000", AgentRun.Code(ri));
+                Assert.Equal("", AgentRun.Field(ri, 0, 8).Trim(' ', '\0'));
                 agent.SetIni("Reader/Port=0");
                 Assert.Equal("77FA", AgentRun.Code(AgentRun.Send(AgentRun.Request("RI", AgentRun.Trade()))));
             }

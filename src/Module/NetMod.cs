@@ -24,9 +24,9 @@ namespace GalvaRel.Module
         private static Action<DravezaAgent.PacketParsingEventArgs> CB_PardingFunc_STR;
         private static Action<DravezaAgent.PacketParsingEventArgs> CB_PardingFunc_BYTE;
         /// <summary>
-        /// Set by ReadCallback when a request arrives and cleared only by Send. AcceptCallback
-        /// waits on it before starting the next receive, so in async mode only one request is
-        /// handled at a time until its reply is sent.
+        /// Set by AcceptCallback when it starts a receive and cleared by Send, or by ReadCallback
+        /// when nothing was read. AcceptCallback waits on it before starting the next receive, so
+        /// in async mode only one request is handled at a time until its reply is sent.
         /// </summary>
         private static bool m_bAsyncLockFlg = false;
         private static Socket m_listener;
@@ -73,8 +73,9 @@ namespace GalvaRel.Module
                 return;
             if (disposing)
             {
-                // Polls every 100 ms with no timeout. In async mode IsBussy is cleared only by
-                // Send, so a request that never gets a reply keeps Dispose here.
+                // Polls every 100 ms with no timeout. In async mode IsBussy is cleared by Send, or
+                // by ReadCallback when nothing was read, so a request that is read and never gets a
+                // reply keeps Dispose here.
                 while (this.IsBussy)
                 {
                     Util.Sleep(100, true);
@@ -168,7 +169,7 @@ namespace GalvaRel.Module
 
         /// <summary>
         /// Returns false if an active connection or a listener uses this port on loopback.
-        /// Connections are compared with ==, listeners with IPAddress.IsLoopback.
+        /// Connections are compared with Equals, listeners with IPAddress.IsLoopback.
         /// </summary>
         public bool IsTcpPortAvailable(int tcpPort)
         {
@@ -176,7 +177,7 @@ namespace GalvaRel.Module
 
             foreach (TcpConnectionInformation connInfo in ipGlobalProperties.GetActiveTcpConnections())
             {
-                if (connInfo.LocalEndPoint.Port == tcpPort && connInfo.LocalEndPoint.Address == IPAddress.Loopback)
+                if (connInfo.LocalEndPoint.Port == tcpPort && connInfo.LocalEndPoint.Address.Equals(IPAddress.Loopback))
                 {
                     return false;
                 }
@@ -231,8 +232,8 @@ namespace GalvaRel.Module
         /// </summary>
         public void StartAcceptAndReceive_Sync()
         {
-            // Reused for every connection and not cleared, so only the first bByteCnt bytes belong
-            // to the current request.
+            // Reused for every connection and cleared before each Receive, so no byte of an earlier
+            // request reaches the parser.
             byte[] bytes = new Byte[3072];
             Socket handler = null;
 
@@ -278,6 +279,7 @@ namespace GalvaRel.Module
                     // If Receive throws, -2 stays, the packet is skipped, and the socket is still
                     // closed below.
                     int bByteCnt = -2;
+                    Array.Clear(bytes, 0, bytes.Length);
 
                     try
                     {
@@ -389,6 +391,12 @@ namespace GalvaRel.Module
                 catch (Exception ex)
                 {
                     VanMod.call_agent_log_print_rtn(String.Format("StartListening_Sync occurred error : {0}", ex.Message.ToString()), "STAT");
+                    // As after a parse, the request ends: not busy, and its socket closed.
+                    IsBussy = false;
+                    if (handler != null)
+                    {
+                        handler.Close();
+                    }
                 }
             }
 
@@ -494,6 +502,7 @@ namespace GalvaRel.Module
                             }
 
                             IsBussy = true;
+                            m_bAsyncLockFlg = true;
                             // One read of at most 3072 bytes into st.rcBuffer. ReadCallback does
                             // not re-arm it, so each connection gets a single read.
                             handler.BeginReceive(st.rcBuffer, 0, 3072, SocketFlags.None, new AsyncCallback(ReadCallback), st);
@@ -579,7 +588,8 @@ namespace GalvaRel.Module
 
         /// <summary>
         /// Runs on an I/O thread. The lock is taken before anything else and stays set until Send
-        /// runs, including when bytesRead is 0 and nothing is parsed.
+        /// runs. When nothing is read (the client closed, reset or timed out) the lock and busy flag
+        /// are cleared here and the socket is closed.
         /// </summary>
         private void ReadCallback(IAsyncResult ar)
         {
@@ -589,7 +599,15 @@ namespace GalvaRel.Module
             StateObject state = (StateObject)ar.AsyncState;
             Socket handler = state.workSocket;
 
-            int bytesRead = handler.EndReceive(ar);
+            int bytesRead = 0;
+            try
+            {
+                bytesRead = handler.EndReceive(ar);
+            }
+            catch (Exception ex)
+            {
+                VanMod.call_agent_log_print_rtn(String.Format("ReadCallback occurred error[EndReceive] : {0}", ex.Message.ToString()), "STAT");
+            }
 
             if (bytesRead > 0)
             {
@@ -638,12 +656,18 @@ namespace GalvaRel.Module
                 GC.Collect();
                 GC.WaitForPendingFinalizers();
             }
+            else
+            {
+                m_bAsyncLockFlg = false;
+                IsBussy = false;
+                handler.Close();
+            }
         }
 
         /// <summary>
         /// Clears the async lock and IsBussy whether or not sending fails. In async mode this
         /// happens as soon as BeginSend is issued, before the send completes. The handler is not
-        /// closed here.
+        /// closed here: SendCallback closes it in async mode, the accept loop in sync mode.
         /// </summary>
         public void Send(Socket handler, byte[] data)
         {
@@ -651,7 +675,8 @@ namespace GalvaRel.Module
             {
                 if (ComMod.Instance.SocketAsync)
                 {
-                    handler.BeginSend(data, 0, data.Length, SocketFlags.None, new AsyncCallback(SendCallback), handler);
+                    // A copy, since the callers clear their buffer as soon as Send returns.
+                    handler.BeginSend((byte[])data.Clone(), 0, data.Length, SocketFlags.None, new AsyncCallback(SendCallback), handler);
                 }
                 else
                 {
@@ -694,7 +719,8 @@ namespace GalvaRel.Module
         }
 
         /// <summary>
-        /// Completes an async send. Errors are logged only, and the socket is left open.
+        /// Completes an async send and closes the socket, as the sync loop does after its one
+        /// request. Errors are logged only.
         /// </summary>
         void SendCallback(IAsyncResult ar)
         {
@@ -704,6 +730,7 @@ namespace GalvaRel.Module
                 if (handler != null)
                 {
                     handler.EndSend(ar);
+                    handler.Close();
                 }
             }
             catch (SocketException sEx)
