@@ -130,10 +130,10 @@ namespace GalvaRel
 
         private void buttonManualSend_Click(object sender, EventArgs e)
         {
-            var form = new WeakReference(new frmMSg());
-            (form.Target as frmMSg).ShowDialog();
+            var form = new frmMSg();
+            form.ShowDialog();
 
-            (form.Target as frmMSg).Dispose();
+            form.Dispose();
             
         }
 
@@ -210,19 +210,19 @@ namespace GalvaRel
 				case "UT":
 					ComMod.Instance.gReaderComm = tempReqType;
 					Parsing_Unit(rBuff);
-					var frmU = new WeakReference(new frmUnit());
-					(frmU.Target as frmUnit).ShowDialog();
+					var frmU = new frmUnit();
+					frmU.ShowDialog();
 					UT_Process(handler.workSocket, tempReqType, Util.BytAry2Str(rBuff), PLen);
-					(frmU.Target as frmUnit).Dispose();
+					frmU.Dispose();
 				break;
 				case "RI":
 					ComMod.Instance.gReaderComm = "CK";
 					label_Title.Text = ComMod.Instance.ServiceToStr(ComMod.Instance.gReaderComm);
 					Parsing_Trade(rBuff);
-					var frmMsq = new WeakReference(new frmMSg());
-					(frmMsq.Target as frmMSg).ShowDialog();
+					var frmMsq = new frmMSg();
+					frmMsq.ShowDialog();
 					Trade_Process(handler.workSocket, tempReqType, Util.BytAry2Str(rBuff), PLen);
-					(frmMsq.Target as frmMSg).Dispose();
+					frmMsq.Dispose();
 				break;
 				case "BN":
 				case "GF":
@@ -230,10 +230,10 @@ namespace GalvaRel
 					ComMod.Instance.gReaderComm = tempReqType;
 					label_Title.Text = ComMod.Instance.ServiceToStr(ComMod.Instance.gReaderComm);
 					Parsing_Trade(rBuff);
-					var frmMsg_1 = new WeakReference(new frmMSg());
-					(frmMsg_1.Target as frmMSg).ShowDialog();
+					var frmMsg_1 = new frmMSg();
+					frmMsg_1.ShowDialog();
 					Trade_Process(handler.workSocket, tempReqType, Util.BytAry2Str(rBuff), PLen);
-					(frmMsg_1.Target as frmMSg).Dispose();
+					frmMsg_1.Dispose();
 				break;
 				case "D1":
 				case "D2":
@@ -277,10 +277,10 @@ namespace GalvaRel
 							break;
 						}
 					}
-					var frmMsg_2 = new WeakReference(new frmMSg());
-					(frmMsg_2.Target as frmMSg).ShowDialog();
+					var frmMsg_2 = new frmMSg();
+					frmMsg_2.ShowDialog();
 					Trade_Process(handler.workSocket, tempReqType, Util.BytAry2Str(rBuff), PLen);
-					(frmMsg_2.Target as frmMSg).Dispose();
+					frmMsg_2.Dispose();
 				break;
 				case "CC":
 				case "CR":
@@ -295,10 +295,10 @@ namespace GalvaRel
 							break;
 						}
 					}
-					var frmCash = new WeakReference(new frmCashId());
-					(frmCash.Target as frmCashId).ShowDialog();
+					var frmCash = new frmCashId();
+					frmCash.ShowDialog();
 					Trade_Process(handler.workSocket, tempReqType, Util.BytAry2Str(rBuff), PLen);
-					(frmCash.Target as frmCashId).Dispose();
+					frmCash.Dispose();
 				break;
 				default:
 					NAK5_Send(handler.workSocket);
@@ -329,10 +329,10 @@ namespace GalvaRel
             if (tempReqType == "CT") // 증빙일 때 바이트 배열 형태로 나옴, XMl테스트가 필요해서 파싱 만듬 2021.06.01
             {
                 Parsing_CT(rBuff);
-                var frmByte = new WeakReference(new frmMsgByte());
-                (frmByte.Target as frmMsgByte).ShowDialog();
+                var frmByte = new frmMsgByte();
+                frmByte.ShowDialog();
                 CT_Process(handler.workSocket, tempReqType);
-                (frmByte.Target as frmMsgByte).Dispose();
+                frmByte.Dispose();
             }
             else
             {
@@ -929,10 +929,10 @@ namespace GalvaRel
 
             if (ComMod.Instance.gTerminalNo.Trim().Equals(string.Empty))
             {
-                var frmTotal = new WeakReference(new frmTotalSet());
-                (frmTotal.Target as frmTotalSet).ShowDialog(frmTotalSet.OptionViewType.OVT_COMMER_SET);
+                var frmTotal = new frmTotalSet();
+                frmTotal.ShowDialog(frmTotalSet.OptionViewType.OVT_COMMER_SET);
                 ComMod.Instance.Load_Ini();
-                (frmTotal.Target as frmTotalSet).Dispose();
+                frmTotal.Dispose();
             }
 
             if (ComMod.Instance.gTerminalNo.Trim().Equals(string.Empty))
@@ -946,9 +946,9 @@ namespace GalvaRel
 
             if (ComMod.Instance.gReaderPort.Equals("") || 0 >= Util.Val(ref ComMod.Instance.gReaderPort))
             {
-                var frmTotal = new WeakReference(new frmTotalSet());
-                (frmTotal.Target as frmTotalSet).ShowDialog(frmTotalSet.OptionViewType.OVT_DEVICE_SET);
-                (frmTotal.Target as frmTotalSet).Dispose();
+                var frmTotal = new frmTotalSet();
+                frmTotal.ShowDialog(frmTotalSet.OptionViewType.OVT_DEVICE_SET);
+                frmTotal.Dispose();
             }
 
             if (0 < Util.Val(ref ComMod.Instance.gReaderPort))
@@ -958,9 +958,9 @@ namespace GalvaRel
                     ComMod.Instance.gReaderComm = "CK"; //20191104 NICE표준
                     label_VersionNum.Text = Util.GetVarsionString();
 
-                    var frmMSG = new WeakReference(new frmMSg());
-                    (frmMSG.Target as frmMSg).ShowDialog();
-                    (frmMSG.Target as frmMSg).Dispose();
+                    var frmMSG = new frmMSg();
+                    frmMSG.ShowDialog();
+                    frmMSG.Dispose();
                 }
             }
             else
@@ -981,9 +981,9 @@ namespace GalvaRel
                     MessageBox.Show("Agent 설정 확인 요망");
                 }
 
-                var frmTotal = new WeakReference(new frmTotalSet());
-                (frmTotal.Target as frmTotalSet).ShowDialog(frmTotalSet.OptionViewType.OVT_DEVICE_SET);
-                (frmTotal.Target as frmTotalSet).Dispose();
+                var frmTotal = new frmTotalSet();
+                frmTotal.ShowDialog(frmTotalSet.OptionViewType.OVT_DEVICE_SET);
+                frmTotal.Dispose();
             }
             else
             {
@@ -992,9 +992,9 @@ namespace GalvaRel
                     ComMod.Instance.gReaderComm = "KD"; //20191104 NICE표준
                     label_VersionNum.Text = Util.GetVarsionString();
 
-                    var frmMSG = new WeakReference(new frmMSg());
-                    (frmMSG.Target as frmMSg).ShowDialog();
-                    (frmMSG.Target as frmMSg).Dispose();
+                    var frmMSG = new frmMSg();
+                    frmMSG.ShowDialog();
+                    frmMSG.Dispose();
                 }
             }
             if (ComMod.Instance.gAutoStart.Equals("1") && ComMod.Instance.TestMode.Equals(false))
@@ -1024,9 +1024,9 @@ namespace GalvaRel
 
             if (ComMod.Instance.gTerminalNo.Equals("") || ComMod.Instance.gReaderPort.Equals(""))
             {
-                var frmTotal = new WeakReference(new frmTotalSet());
-                (frmTotal.Target as frmTotalSet).ShowDialog(frmTotalSet.OptionViewType.OVT_DEVICE_SET);
-                (frmTotal.Target as frmTotalSet).Dispose();
+                var frmTotal = new frmTotalSet();
+                frmTotal.ShowDialog(frmTotalSet.OptionViewType.OVT_DEVICE_SET);
+                frmTotal.Dispose();
             }
 
             WindowState = FormWindowState.Minimized; //*** 20180103 후면트레이
@@ -1145,9 +1145,9 @@ namespace GalvaRel
 		{
 			if (!frmTotalSet.IsAlreadyShown())
 			{
-			    var frmTotal = new WeakReference(new frmTotalSet());
-			    (frmTotal.Target as frmTotalSet).ShowDialog(frmTotalSet.OptionViewType.OVT_DEVICE_SET);
-			    (frmTotal.Target as frmTotalSet).Dispose();
+			    var frmTotal = new frmTotalSet();
+			    frmTotal.ShowDialog(frmTotalSet.OptionViewType.OVT_DEVICE_SET);
+			    frmTotal.Dispose();
 			}
 		}
 
@@ -1155,9 +1155,9 @@ namespace GalvaRel
 		{
 			if (!frmTotalSet.IsAlreadyShown())
 			{
-			    var frmTotal = new WeakReference(new frmTotalSet());
-			    (frmTotal.Target as frmTotalSet).ShowDialog(frmTotalSet.OptionViewType.OVT_ETC_SET);
-			    (frmTotal.Target as frmTotalSet).Dispose();
+			    var frmTotal = new frmTotalSet();
+			    frmTotal.ShowDialog(frmTotalSet.OptionViewType.OVT_ETC_SET);
+			    frmTotal.Dispose();
 			}
 		}
 
@@ -1169,19 +1169,19 @@ namespace GalvaRel
         private void toolStripMenuItemPayment_Click(object sender, EventArgs e)
         {
 			//20191104 NICE표준
-            var frmPay = new WeakReference(new frmPayment());
-            (frmPay.Target as frmPayment).ShowDialog();
-            (frmPay.Target as frmPayment).Dispose();
+            var frmPay = new frmPayment();
+            frmPay.ShowDialog();
+            frmPay.Dispose();
         }
 
         private void ToolStripMenuItemCommerSet_Click(object sender, EventArgs e)
 		{
 			if (!frmTotalSet.IsAlreadyShown())
 			{
-			    var frmTotal = new WeakReference(new frmTotalSet());
-			    (frmTotal.Target as frmTotalSet).ShowDialog(frmTotalSet.OptionViewType.OVT_COMMER_SET);
+			    var frmTotal = new frmTotalSet();
+			    frmTotal.ShowDialog(frmTotalSet.OptionViewType.OVT_COMMER_SET);
 				ComMod.Instance.Load_Ini();
-			    (frmTotal.Target as frmTotalSet).Dispose();
+			    frmTotal.Dispose();
 			}
 		}
 
@@ -1241,9 +1241,9 @@ namespace GalvaRel
         {
             if (!frmMVIInfo.IsAlreadyShown())
             {
-                var frmMVI = new WeakReference(new frmMVIInfo());
-                (frmMVI.Target as frmMVIInfo).ShowDialog();
-                (frmMVI.Target as frmMVIInfo).Dispose();
+                var frmMVI = new frmMVIInfo();
+                frmMVI.ShowDialog();
+                frmMVI.Dispose();
             }
         }
 
@@ -1251,9 +1251,9 @@ namespace GalvaRel
 		{
 			if (!About.IsAlreadyShown())
 			{
-				var frm = new WeakReference(new About());
-				(frm.Target as About).ShowDialog();
-				(frm.Target as About).Dispose();
+				var frm = new About();
+				frm.ShowDialog();
+				frm.Dispose();
 			}
 		}
 
@@ -1328,9 +1328,9 @@ namespace GalvaRel
 		{
 			if (!frmTotalSet.IsAlreadyShown())
 			{
-				var frmTotal = new WeakReference(new frmTotalSet());
-				(frmTotal.Target as frmTotalSet).ShowDialog(frmTotalSet.OptionViewType.OVT_COMMER_SET);
-				(frmTotal.Target as frmTotalSet).Dispose();	
+				var frmTotal = new frmTotalSet();
+				frmTotal.ShowDialog(frmTotalSet.OptionViewType.OVT_COMMER_SET);
+				frmTotal.Dispose();	
 
 				if (ComMod.Instance.gMviYn.Equals("Y"))
 				{

@@ -58,9 +58,9 @@ namespace GalvaRel
             ComMod.Instance.gReaderComm = sCommand;
             Application.OpenForms.OfType<DravezaAgent>().First().Parsing_Trade(bytReq);
 
-            var frmMsg = new WeakReference(new frmMSg());
-            (frmMsg.Target as frmMSg).ShowDialog();
-            (frmMsg.Target as frmMSg).Dispose();
+            var frmMsg = new frmMSg();
+            frmMsg.ShowDialog();
+            frmMsg.Dispose();
 
             labelResult.Text = string.Format("응답코드 : {0}{3}응답메시지 : {1}{3}승인번호 : {2}",
                 Util.BytAry2Str(ComMod.Instance.TradeRes.Data02_RespCode_04).Trim('\0', ' '),
