@@ -3040,6 +3040,7 @@ namespace GalvaRel
             Util.ByteMemSet(UnitRes.Command_ID, 0, clrChar, UnitRes.Command_ID.Length);
             Util.ByteMemSet(UnitRes.Data_Size, 0, clrChar, UnitRes.Data_Size.Length);
             Util.ByteMemSet(UnitRes.Tran_ID, 0, clrChar, UnitRes.Tran_ID.Length);
+            Util.ByteMemSet(UnitRes.SubTran_ID, 0, clrChar, UnitRes.SubTran_ID.Length);
             Util.ByteMemSet(UnitRes.resCode, 0, clrChar, UnitRes.resCode.Length);
 
             if(UnitRes.data != null)
@@ -3087,6 +3088,7 @@ namespace GalvaRel
             Util.ByteMemSet(CatRes.Command_ID, 0, clrChar, CatRes.Command_ID.Length);
             Util.ByteMemSet(CatRes.Data_Size, 0, clrChar, CatRes.Data_Size.Length);
             Util.ByteMemSet(CatRes.Tran_ID, 0, clrChar, CatRes.Tran_ID.Length);
+            Util.ByteMemSet(CatRes.SubTran_ID, 0, clrChar, CatRes.SubTran_ID.Length);
             Util.ByteMemSet(CatRes.resCode, 0, clrChar, CatRes.resCode.Length);
             Util.ByteMemSet(CatRes.data, 0, clrChar, CatRes.data.Length);
             CatRes.Lrc = clrChar;

@@ -390,7 +390,7 @@ namespace GalvaRel
                 {
                     // In POS entry mode "07", a 'C' or 'c' in the fourth character of the reader
                     // output makes the WCC "Q".
-                    if (ComMod.Instance.strOutSCRData[3].Equals('C') || ComMod.Instance.strOutSCRData[3].Equals((byte)('c')))
+                    if (ComMod.Instance.strOutSCRData[3].Equals('C') || ComMod.Instance.strOutSCRData[3].Equals('c'))
                     {
                         ComMod.Instance.TradeRes.Data03_WCC_01 = Util.Str2Byt("Q");
                     }

@@ -79,9 +79,12 @@ namespace GalvaRel
                                     // A payload under 36 characters cannot supply the key, so the
                                     // check ends here without contacting the server.
                                     VanMod.call_agent_log_print_rtn("BLE 로그인 실패 : BLE 포트오픈실패", "FAIL");
-                                    // On this path the result is shown whatever the reader type
-                                    // is. The later common path shows it only for non-SD readers.
-                                    ShowSelfIntegrityResult();
+                                    // As on the later common path, the result is shown only
+                                    // for non-SD readers.
+                                    if (!ComMod.Instance.gReaderComm.Equals("SD"))
+                                    {
+                                        ShowSelfIntegrityResult();
+                                    }
 
                                     if (ComMod.Instance.gReaderComm.Equals("SD")) // SSD 타입
                                     {

@@ -304,6 +304,11 @@ namespace GalvaRel
                                     }
                                 }
                             }
+                            // With a PIN block in the request or the pad skipped, the unshown form is disposed here.
+                            if (m_frmPin != null)
+                            {
+                                m_frmPin.Dispose();
+                            }
                             #endregion
                         }
 

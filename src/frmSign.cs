@@ -236,6 +236,20 @@ namespace GalvaRel
             labelWaitMsg.Text = string.Format("결제금액:  {0} 원 서명하여 주십시오.", sTranAmt);
             Util.SetFormColor(this);
             m_SignChk = 0;
+
+            // A reused instance that ended by cancel gets back the handlers that cancel detached.
+            if (bExitFlag)
+            {
+                bExitFlag = false;
+                DravezaSignOcx1.OnPadError += new EventHandler(DravezaSignOcx1_OnPadError);
+                DravezaSignOcx1.OnSignEnd += new EventHandler(DravezaSignOcx1_OnSignEnd);
+                DravezaTS1.OnTsEnd += new EventHandler(DravezaTs1_OnTsEnd);
+                DravezaTS1.OnTsError += new EventHandler(DravezaTs1_OnTsError);
+                this.buttonRetry.Click += new EventHandler(this.buttonRetry_Click);
+                this.buttonBack.Click += new EventHandler(this.buttonBack_Click);
+                this.buttonESC.Click += new EventHandler(this.buttonESC_Click);
+                this.tmDisp.Tick += new EventHandler(this.tmDisp_Tick);
+            }
                         
             // base.OnLoad runs last, after the amount text, colors and m_SignChk are in place.
             base.OnLoad(e);
