@@ -18,6 +18,27 @@ namespace GalvaRel.Tests
         }
 
         [Fact]
+        public void FirstStartCopiesTheShippedSettingsIntoANewInfoFolder()
+        {
+            using (var agent = new AgentRun(merchant: false))
+            {
+                Directory.Delete(agent.InfoDir, true);
+                string ini = Path.Combine(agent.InfoDir, "AgndInfo.ini");
+                using (var p = System.Diagnostics.Process.Start(agent.StartInfo("DravezaAgent.exe")))
+                {
+                    try
+                    {
+                        for (int i = 0; i < 150 && !File.Exists(ini) && !p.HasExited; i++) System.Threading.Thread.Sleep(200);
+                        System.Threading.Thread.Sleep(2000);
+                        Assert.True(File.Exists(ini));
+                        Assert.False(p.HasExited);
+                    }
+                    finally { if (!p.HasExited) p.Kill(); }
+                }
+            }
+        }
+
+        [Fact]
         public void StatusRequestIsAnsweredWithItsStatus()
         {
             using (var agent = new AgentRun().Start())

@@ -88,6 +88,10 @@ namespace GalvaRel.Tests
                     string mvi = Path.Combine(agent.InfoDir, "MVIInfo.ini");
                     Assert.Equal("2208100001", Util.GetIniValue("DRAVEZA", "CAT_ID", "", ref mvi));
                     Assert.Equal("030", Util.GetIniValue("NICE", "RATE", "", ref mvi));
+                    // the MVI window's counts are the services' counts, not the rates
+                    UseInfoOf(agent);
+                    ComMod.Instance.Load_Ini_MviCount();
+                    Assert.Equal(Util.GetIniValue("NICE", "SERVICE_COUNT", "", ref mvi), ComMod.Instance.gMviCount[1]);
                 }
                 finally { server.Kill(); }
             }
