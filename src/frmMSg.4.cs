@@ -79,19 +79,18 @@ namespace GalvaRel
                                     // A payload under 36 characters cannot supply the key, so the
                                     // check ends here without contacting the server.
                                     VanMod.call_agent_log_print_rtn("BLE 로그인 실패 : BLE 포트오픈실패", "FAIL");
-                                    // As on the later common path, the result is shown only
-                                    // for non-SD readers.
-                                    if (!ComMod.Instance.gReaderComm.Equals("SD"))
-                                    {
-                                        ShowSelfIntegrityResult();
-                                    }
-
                                     if (ComMod.Instance.gReaderComm.Equals("SD")) // SSD 타입
                                     {
                                         // The response code and message go into TradeRes only for
-                                        // the SD reader type. Other types only get the log line.
+                                        // the SD reader type.
                                         Util.ByteMemCopy("7701", ComMod.Instance.TradeRes.Data02_RespCode_04, 0);
                                         Util.ByteMemCopy("BLE 포트오픈실패", ComMod.Instance.TradeRes.Data20_RespMsg1_40, 0);
+                                    }
+                                    else
+                                    {
+                                        // As on the later common path, the result is shown only
+                                        // for non-SD readers.
+                                        ShowSelfIntegrityResult();
                                     }
 
                                     CallEvent_End();

@@ -587,8 +587,8 @@ namespace GalvaRel.Module
         }
 
         /// <summary>
-        /// Runs on an I/O thread. The lock is taken before anything else and stays set until Send
-        /// runs. When nothing is read (the client closed, reset or timed out) the lock and busy flag
+        /// Runs on an I/O thread. The lock, taken by AcceptCallback, is set again first and stays
+        /// set until Send runs. When nothing is read (the client closed, reset or timed out) the lock and busy flag
         /// are cleared here and the socket is closed.
         /// </summary>
         private void ReadCallback(IAsyncResult ar)
